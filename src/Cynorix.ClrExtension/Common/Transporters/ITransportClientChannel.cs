@@ -1,0 +1,9 @@
+namespace Cynorix.ClrExtension.Common.Transporters
+{
+    internal interface ITransportClientChannel : ITransportChannel
+    {
+        void Connect(string serverId);
+
+        void Disconnect();
+    }
+}
