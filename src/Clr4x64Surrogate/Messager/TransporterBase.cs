@@ -93,7 +93,9 @@ namespace Cynorix.ClrExtension.Common.Transporters
             _channel.StartListening(OnRequestReceived, OnResponseReceived);
         }
 
-        private TransporterResponse ExecuteSynchroneousRequest(TransporterRequest request)
+        protected TResponse ExecuteSynchroneousRequest<TRequest, TResponse>(TRequest request)
+            where TRequest : TransporterRequest
+            where TResponse : TransporterResponse
         {
             ManualResetEvent responseEvent;
             lock (_syncRoot)
@@ -121,7 +123,13 @@ namespace Cynorix.ClrExtension.Common.Transporters
                 _eventPool.ReleaseInstance(responseEvent);
             }
 
-            return response;
+            var internalError = response as InternalErrorResponse;
+            if (internalError != null)
+            {
+                throw internalError.ExceptionInfo.ToException();
+            }
+
+            return (TResponse)response;
         }
 
         private void OnRequestReceived(TransporterRequest request)

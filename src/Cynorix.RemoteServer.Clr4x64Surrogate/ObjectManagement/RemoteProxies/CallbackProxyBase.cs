@@ -17,21 +17,21 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
         protected void InvokeCallbackVoid<TArg>(TArg arg)
         {
             var argument = new[] { ManagedObjectTable.WrapArgument(arg) };
-            var methodReference = new MethodReference(MethodType.Callback, null, new[] { typeof(TArg).AssemblyQualifiedName });
+            var methodReference = new MethodReference(MethodType.Delegate, null, new[] { typeof(TArg).AssemblyQualifiedName });
 
             RemoteInvocation.InvokeMethod(ObjectReference, methodReference, argument);
         }
 
         protected void InvokeCallbackVoid()
         {
-            var methodReference = new MethodReference(MethodType.Callback, null, null);
+            var methodReference = new MethodReference(MethodType.Delegate, null, null);
 
             RemoteInvocation.InvokeMethod(ObjectReference, methodReference, null);
         }
 
         protected TResult InvokeCallback<TResult>()
         {
-            var methodReference = new MethodReference(MethodType.Callback, null, null);
+            var methodReference = new MethodReference(MethodType.Delegate, null, null);
 
             InvokeResult result = RemoteInvocation.InvokeMethod(ObjectReference, methodReference, null);
 

@@ -38,7 +38,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
 
         private void ProgressCallback(ProgressInfo progressInfo, object asyncState)
         {
-            var method = new MethodReference(MethodType.PropertySet, null);
+            var method = new MethodReference(MethodType.Progress, null);
             var objectRef = new ObjectReference(_asyncResultReference,
                 typeof(IAsyncResult).AssemblyQualifiedName);
             var parameterCarrier = ParameterCarrier.Create(progressInfo);
@@ -52,7 +52,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 throw new ArgumentNullException("asyncResult");
             }
 
-            var method = new MethodReference(MethodType.CallbackInvocation, null);
+            var method = new MethodReference(MethodType.AsyncCallback, null);
             var objectRef = new ObjectReference(_asyncResultReference,
                 typeof(IAsyncResult).AssemblyQualifiedName);
             _remoteInvocation.InvokeMethod(objectRef, method, null);
@@ -80,7 +80,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
 
             private void ProgressCallback(ProgressInfo<TProgressInfo> progressInfo, object asyncState)
             {
-                var method = new MethodReference(MethodType.PropertySet, null);
+                var method = new MethodReference(MethodType.Progress, null);
                 var objectRef = new ObjectReference(_asyncInvokeId,
                     typeof(IAsyncResult).AssemblyQualifiedName);
                 var parameterCarrier = ParameterCarrier.Create(progressInfo);

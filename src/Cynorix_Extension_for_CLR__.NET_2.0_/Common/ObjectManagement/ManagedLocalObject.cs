@@ -195,7 +195,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
 
         private void EventHandler(string eventName, object[] args)
         {
-            var method = new MethodReference(MethodType.EventInvocation, eventName);
+            var method = new MethodReference(MethodType.Event, eventName);
             ParameterCarrier[] parameterCarriers = null;
             if (args != null)
             {

@@ -79,6 +79,17 @@ namespace Cynorix.ClrExtension.Common.Surrogate
                 };
             }
 
+            var loadStaticFunctionRequest = request as LoadStaticFunctionRequest;
+            if (loadStaticFunctionRequest != null)
+            {
+                var staticFunctionReference = LocalService.LoadStaticFunction(loadStaticFunctionRequest.LoadingInfo);
+                return new LoadStaticFunctionResponse
+                {
+                    StaticFunctionReference = staticFunctionReference,
+                    ResolvedDtmRootPath = loadStaticFunctionRequest.LoadingInfo.DtmRootPath
+                };
+            }
+
             var loadDtmUiRequest = request as LoadDtmUiRequest;
             if (loadDtmUiRequest != null)
             {
