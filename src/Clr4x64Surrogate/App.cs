@@ -1,7 +1,9 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.Threading;
 using System.Windows;
+using System.Windows.Forms;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.Surrogate;
 using OEMFDTContainer.Runtime.Utilities;
@@ -17,6 +19,8 @@ namespace Cynorix.ClrExtension.Common.HostProcess
         internal CultureInfo CurrentUiCulture;
         private ManualResetEvent _internalShutdownSignal;
         internal static ISynchronizationContext SynchronizationContext;
+        private ConsoleWindow _consoleWindow;
+        private NotifyIcon _notifyIcon;
 
         [STAThread]
         public static void Main(string[] args)
@@ -43,6 +47,13 @@ namespace Cynorix.ClrExtension.Common.HostProcess
             var synchronizationContext = new Win32SynchronizationContext();
             synchronizationContext.Init();
             SynchronizationContext = synchronizationContext;
+
+            // Create the console window and the tray icon through which the user reaches it
+            _consoleWindow = new ConsoleWindow();
+            _notifyIcon = new NotifyIcon { Icon = SystemIcons.Application, Text = Resources.NotifyIconText, ContextMenuStrip = new ContextMenuStrip(), Visible = true };
+            _notifyIcon.ContextMenuStrip.Items.Add(Resources.ShowConsoleMenuCaption, null, (s, e) => _consoleWindow.Show());
+            _notifyIcon.ContextMenuStrip.Items.Add(Resources.ShutDownMenuCaption, null, (s, e) => _internalShutdownSignal.Set());
+            Exit += (s, e) => _notifyIcon.Dispose();
 
             // Initialize signal
             _internalShutdownSignal = new ManualResetEvent(false);
@@ -97,6 +108,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                     // Set up the object management table with reference to itself
                     using (var managedObjectTable = new ManagedObjectTable(smsh, 1000))
                     {
+                        _consoleWindow.SetManagedObjectTable(managedObjectTable);
                         surrogateManager.Setup(managedObjectTable);
 
                         // Handle case that client (Host) disconnects, e.g. crashes unexpectedly. In this case, the surrogate process will be terminated immediately.
