@@ -2,6 +2,7 @@ using System;
 
 using Cynorix;
 using Cynorix.Dtm;
+using Cynorix.Dtm.Functions;
 using Cynorix.Dtm.Ui;
 using Cynorix.Frame;
 
