@@ -1,0 +1,13 @@
+using Cynorix.ClrExtension.Common.Messages;
+using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
+using Cynorix.Frame.Storage;
+
+namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
+{
+  class DataSubsetDictionaryRemoteProxy : RemoteProxyBase, IDataSubsetDictionary
+  {
+    public DataSubsetDictionaryRemoteProxy(ObjectReference objectReference, IManagedObjectTable managedObjectTable, IGenericInvocation remoteInvocation)
+      : base(objectReference, managedObjectTable, remoteInvocation)
+    { }
+  }
+}
