@@ -50,9 +50,9 @@ namespace Cynorix.ClrExtension.Common.HostProcess
 
             // Create the console window and the tray icon through which the user reaches it
             _consoleWindow = new ConsoleWindow();
-            _notifyIcon = new NotifyIcon { Icon = SystemIcons.Application, Text = Resources.NotifyIconText, ContextMenuStrip = new ContextMenuStrip(), Visible = true };
-            _notifyIcon.ContextMenuStrip.Items.Add(Resources.ShowConsoleMenuCaption, null, (s, e) => _consoleWindow.Show());
-            _notifyIcon.ContextMenuStrip.Items.Add(Resources.ShutDownMenuCaption, null, (s, e) => _internalShutdownSignal.Set());
+            _notifyIcon = new NotifyIcon { Icon = SystemIcons.Application, Text = HostProcess.Resources.NotifyIconText, ContextMenuStrip = new ContextMenuStrip(), Visible = true };
+            _notifyIcon.ContextMenuStrip.Items.Add(HostProcess.Resources.ShowConsoleMenuCaption, null, (s, e) => _consoleWindow.Show());
+            _notifyIcon.ContextMenuStrip.Items.Add(HostProcess.Resources.ShutDownMenuCaption, null, (s, e) => _internalShutdownSignal.Set());
             Exit += (s, e) => _notifyIcon.Dispose();
 
             // Initialize signal
@@ -154,12 +154,12 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                 try
                 {
                     WaitHandle.WaitAny(new WaitHandle[] { shutdownSemaphore, _internalShutdownSignal });
-                    ConsoleWindow.WriteLine(Resources.ReceiveShutdownSignal);
+                    ConsoleWindow.WriteLine(HostProcess.Resources.ReceiveShutdownSignal);
                 }
                 catch (AbandonedMutexException)
                 {
                     // Host process crashed without releasing the semaphore
-                    ConsoleWindow.WriteLine(Resources.ShutdownAbandoned);
+                    ConsoleWindow.WriteLine(HostProcess.Resources.ShutdownAbandoned);
                 }
             }
         }
