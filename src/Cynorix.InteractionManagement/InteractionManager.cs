@@ -51,7 +51,7 @@ namespace Cynorix.InteractionManagement
         {
             var classReference = objectLoadingInfo.DtmObjectRef;
             var assemblyInfo = classReference.AssemblyInfo;
-            var path = assemblyInfo.Path?.ToString();
+            var path = assemblyInfo.Path?.IsAbsoluteUri == true ? assemblyInfo.Path.LocalPath : assemblyInfo.Path?.ToString();
 
             // A relative assembly path is relative to the DTM's root folder.
             var assembly = string.IsNullOrEmpty(path)

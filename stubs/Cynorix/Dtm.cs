@@ -240,7 +240,7 @@ namespace Cynorix.Dtm
 
     public delegate void ActiveTypeChangedEventHandler();
 
-    public delegate void OnlineStateChangedEventHandler();
+    public delegate void OnlineStateChangedEventHandler(OnlineState onlineState);
 
     public delegate void DeviceTypeCheckFinishedEventHandler();
 
@@ -312,6 +312,8 @@ namespace Cynorix.Dtm
 
     public enum OnlineState
     {
+        Offline,
+        Online
     }
 
     public enum DtmMessageTypes
