@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows;
+using Cynorix.ClrExtension.Common.HostProcess;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
@@ -14,6 +15,7 @@ using Cynorix.Dtm;
 using Cynorix.Dtm.Functions;
 using Cynorix.Frame;
 using Cynorix.Frame.Ui;
+using OEMFDTContainer.Runtime.Utilities;
 using SampleDtm;
 
 namespace Clr4x64Surrogate.Tests
@@ -73,8 +75,26 @@ namespace Clr4x64Surrogate.Tests
             return reference;
         }
 
+        /// <summary>Loads a DTM UI function through HandleRequest, with App's synchronization context running on this thread.</summary>
+        public ObjectReference LoadDtmUi(Type type)
+        {
+            var synchronizationContext = App.SynchronizationContext;
+            App.SynchronizationContext = new CallingThreadSynchronizationContext();
+            try
+            {
+                return ((LoadDtmUiResponse)Handle(new LoadDtmUiRequest { LoadingInfo = LoadingInfo(type), UiCulture = "en-US" })).DtmUiReference;
+            }
+            finally
+            {
+                App.SynchronizationContext = synchronizationContext;
+            }
+        }
+
         /// <summary>The host's proxy of the DTM.</summary>
-        public IDtm HostDtm(ObjectReference reference) => (IDtm)_hostTable.GetOrAddRemoteObject(reference);
+        public IDtm HostDtm(ObjectReference reference) => HostObject<IDtm>(reference);
+
+        /// <summary>The host's proxy of an object of the surrogate.</summary>
+        public T HostObject<T>(ObjectReference reference) => (T)_hostTable.GetOrAddRemoteObject(reference);
 
         public void Dispose()
         {
@@ -93,6 +113,19 @@ namespace Clr4x64Surrogate.Tests
             }
 
             public TransporterResponse Handle(TransporterRequest request) => HandleRequest(request);
+        }
+
+        private sealed class CallingThreadSynchronizationContext : ISynchronizationContext
+        {
+            public void Send(Action action) => action();
+
+            public TResult Send<TResult>(Func<TResult> function) => function();
+
+            public TResult Send<T, TResult>(Func<T, TResult> function, T argument) => function(argument);
+
+            public void Post(Action action) => action();
+
+            public void Post(Action<object> action, object state) => action(state);
         }
 
         /// <summary>Stands for the pipe: hands each call to the other side as a serialized copy.</summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Cynorix;
+using Cynorix.ClrExtension.Common;
 using Cynorix.ClrExtension.Common.Exceptions;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies;
@@ -11,6 +12,7 @@ using Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters;
 using Cynorix.ClrExtension.Exceptions;
 using Cynorix.Dtm;
 using Cynorix.Dtm.Functions;
+using Cynorix.Dtm.Ui;
 using OEMFDTContainer.Runtime.Utilities;
 using SampleDtm;
 using Xunit;
@@ -92,6 +94,25 @@ namespace Clr4x64Surrogate.Tests
                 var response = (LoadStaticFunctionResponse)harness.Handle(new LoadStaticFunctionRequest { LoadingInfo = SurrogateHarness.LoadingInfo(typeof(DeviceStaticFunction)) });
 
                 Assert.IsType<DeviceStaticFunction>(harness.SurrogateTable.GetObject<IStaticFunction>(response.StaticFunctionReference));
+            }
+        }
+
+        [Fact]
+        public void LoadDtmUiHandsOutModalAndCommandUiFunctionsUnderTheirInterfacesAndTheHostExecutesTheCommand()
+        {
+            using (var harness = new SurrogateHarness())
+            {
+                var modal = harness.LoadDtmUi(typeof(DeviceUiFunctionModal));
+                var command = harness.LoadDtmUi(typeof(DeviceUiCommandFunction));
+                Assert.Equal(typeof(IDtmUiFunctionModal), TypeParser.GetType(modal.ImplementedInterface));
+                Assert.Equal(typeof(IDtmUiCommandFunction), TypeParser.GetType(command.ImplementedInterface));
+
+                var hostCommand = harness.HostObject<IDtmUiCommandFunction>(command);
+                var completedEvent = new ManualResetEvent(false);
+                var asyncResult = hostCommand.BeginExecute(1, null, null, result => completedEvent.Set(), "state");
+
+                Assert.True(completedEvent.WaitOne(Bound));
+                Assert.True(hostCommand.EndExecute(asyncResult).Succeeded);
             }
         }
 

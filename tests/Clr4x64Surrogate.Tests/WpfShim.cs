@@ -6,8 +6,9 @@ namespace Clr4x64Surrogate.Tests
 {
     /// <summary>
     /// Mono has no WPF: answers the loads of PresentationCore and PresentationFramework with dynamic assemblies holding
-    /// just UIElement, which ManagedObjectTable.CreateParameterCarrier names, and the MessageBox enums of IFrameUi, which
-    /// FrameUiRemoteProxy (named by RemoteProxyFactory) and the tests' host frame implement.
+    /// just UIElement, which ManagedObjectTable.CreateParameterCarrier names, the MessageBox enums of IFrameUi, which
+    /// FrameUiRemoteProxy (named by RemoteProxyFactory) and the tests' host frame implement, and an empty Application, the
+    /// base of App, whose SynchronizationContext LoadDtmUi runs through.
     /// </summary>
     internal static class WpfShim
     {
@@ -18,6 +19,7 @@ namespace Clr4x64Surrogate.Tests
         {
             foreach (var name in new[] { "MessageBoxResult", "MessageBoxButton", "MessageBoxImage" })
                 module.DefineEnum("System.Windows." + name, TypeAttributes.Public, typeof(int)).CreateType();
+            module.DefineType("System.Windows.Application", TypeAttributes.Public).CreateType();
         }));
 
         static WpfShim()

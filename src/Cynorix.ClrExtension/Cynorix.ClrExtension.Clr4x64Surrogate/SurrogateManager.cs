@@ -365,7 +365,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
             if (uiFunction is Cynorix.Dtm.Functions.ICommandFunction)
             {
-                var uiCommandFunction = new DtmUiCommandFunctionWrapper(uiFunction);
+                IDtmUiCommandFunction uiCommandFunction = new DtmUiCommandFunctionWrapper(uiFunction);
                 // Add to object management.
                 return _managedObjectTable.AddLocalObject(uiCommandFunction);
             }
