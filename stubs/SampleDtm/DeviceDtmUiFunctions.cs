@@ -31,6 +31,43 @@ namespace SampleDtm
         public void ControlLoaded() => throw new NotSupportedException();
     }
 
+    // Shows the frame's progress with the name of the AppDomain it runs in, then raises DataSourceChanged.
+    public class DeviceUiFunctionNonModal : DeviceUiFunctionModal, IDtmUiFunctionNonModal
+    {
+        public event DataSourceChangedHandler DataSourceChanged;
+
+        public event ParametersSummaryStateChangedHandler ParametersSummaryStateChanged { add { } remove { } }
+
+        public event ServiceModeActiveChangedHandler ServiceModeActiveChanged { add { } remove { } }
+
+        public override IAsyncResult BeginInit(string dtmRootPath, int functionId, string initData, TypeInfo dtmTypeInfo, IDtmUiMessaging dtmUiMessaging, UserInfo userInfo, IFrame frame, CloseMeRequestHandler closeMeRequestCallback, Guid invokeId, bool showIdentificationArea, ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            var task = Task.Factory.StartNew(state =>
+            {
+                frame.FrameUi.ShowProgress(AppDomain.CurrentDomain.FriendlyName, null);
+                DataSourceChanged?.Invoke();
+            }, asyncState);
+            task.ContinueWith(callback.Invoke);
+            return task;
+        }
+
+        public override void EndInit(IAsyncResult asyncResult)
+        {
+            if (!((Task)asyncResult).Wait(TimeSpan.FromSeconds(10)))
+                throw new TimeoutException();
+        }
+
+        public UiOperationMode OperationMode => throw new NotSupportedException();
+
+        public ParametersSummaryState CurrentParameterSummaryState => throw new NotSupportedException();
+
+        public DataSource CurrentDataSource => throw new NotSupportedException();
+
+        public IApplicationSpecificActions CustomActions => throw new NotSupportedException();
+
+        public IStandardActions StandardActions => throw new NotSupportedException();
+    }
+
     public class DeviceUiCommandFunction : DeviceUiFunction, ICommandFunction
     {
         public IAsyncResult BeginExecute(int functionId, CynorixList<FunctionArgument> parameters, ProgressCallback progress, AsyncCallback callback, object asyncState)

@@ -31,7 +31,7 @@ namespace Clr4x64Surrogate.Tests
         private readonly TestServiceHost _serviceHost;
         private readonly ManagedObjectTable _hostTable;
 
-        public SurrogateHarness()
+        public SurrogateHarness(SurrogateConfiguration configuration = null)
         {
             var toHost = new Loopback();
             var toSurrogate = new Loopback();
@@ -44,7 +44,7 @@ namespace Clr4x64Surrogate.Tests
             toSurrogate.Target = _surrogateManager;
             try
             {
-                Handle(new InitializeRequest { SurrogateConfiguration = new SurrogateConfiguration() });
+                Handle(new InitializeRequest { SurrogateConfiguration = configuration ?? new SurrogateConfiguration() });
             }
             catch
             {
@@ -57,14 +57,16 @@ namespace Clr4x64Surrogate.Tests
 
         public TransporterResponse Handle(TransporterRequest request) => _serviceHost.Handle(request);
 
+        // The CodeBase, not the Location: under xunit's shadow copying, a new AppDomain loading the Location would bind
+        // the assembly's references to the test domain's copies.
         public static DtmObjectLoadingInfo LoadingInfo(Type type) => new DtmObjectLoadingInfo
         {
             DtmObjectRef = new DynamicClassReference
             {
                 ClassName = type.FullName,
-                AssemblyInfo = new AssemblyInfo { Path = new Uri(type.Assembly.Location) }
+                AssemblyInfo = new AssemblyInfo { Path = new Uri(type.Assembly.CodeBase) }
             },
-            DtmRootPath = Path.GetDirectoryName(type.Assembly.Location)
+            DtmRootPath = Path.GetDirectoryName(new Uri(type.Assembly.CodeBase).LocalPath)
         };
 
         /// <summary>Loads the sample DTM through HandleRequest: returns the reference the host gets, and the DTM the table holds.</summary>

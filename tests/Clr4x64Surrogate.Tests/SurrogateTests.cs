@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml;
+using AppDomainExtension.Configuration;
 using Cynorix;
 using Cynorix.ClrExtension.Common;
 using Cynorix.ClrExtension.Common.Exceptions;
@@ -113,6 +117,31 @@ namespace Clr4x64Surrogate.Tests
 
                 Assert.True(completedEvent.WaitOne(Bound));
                 Assert.True(hostCommand.EndExecute(asyncResult).Succeeded);
+            }
+        }
+
+        [Fact]
+        public void UiFunctionInItsOwnAppDomainTakesTheHostsFrameRaisesEventsAndCompletesThroughTheHostsCallback()
+        {
+            var configuration = new StringWriter();
+            using (var writer = XmlWriter.Create(configuration))
+                new DataContractSerializer(typeof(AppDomainExtensionConfiguration)).WriteObject(writer, new AppDomainExtensionConfiguration { AppDomainCreationMode = AppDomainCreationMode.PerDtmUiFunction });
+
+            using (var harness = new SurrogateHarness(new SurrogateConfiguration { AppDomainExtensionConfiguration = configuration.ToString() }))
+            {
+                var hostUiFunction = harness.HostObject<IDtmUiFunctionNonModal>(harness.LoadDtmUi(typeof(DeviceUiFunctionNonModal)));
+                var dataSourceChanged = new ManualResetEvent(false);
+                hostUiFunction.DataSourceChanged += () => dataSourceChanged.Set();
+                var frame = new HostFrame();
+                var completedEvent = new ManualResetEvent(false);
+
+                var asyncResult = hostUiFunction.BeginInit("root", 1, null, null, null, new UserInfo(), frame, null, Guid.NewGuid(), false, null, result => completedEvent.Set(), "state");
+
+                Assert.True(completedEvent.WaitOne(Bound));
+                hostUiFunction.EndInit(asyncResult);
+                Assert.Equal(typeof(DeviceUiFunctionNonModal).FullName, frame.ProgressMessage);
+                Assert.NotEqual(AppDomain.CurrentDomain.FriendlyName, frame.ProgressMessage);
+                Assert.True(dataSourceChanged.WaitOne(Bound));
             }
         }
 

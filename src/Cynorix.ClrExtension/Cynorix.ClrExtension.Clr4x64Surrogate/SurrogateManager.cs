@@ -102,7 +102,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
 
             // Create an Interaction Manager according to the configuration.
-            _appDomainLoader = new AppDomainExtensionManager(_appDomainConfiguration, interactionateConfiguration);
+            _appDomainLoader = new AppDomainExtensionManager(_appDomainConfiguration, interactionateConfiguration, _managedObjectTable);
             if (interactionateConfiguration != null)
             {
                 _interactionManager = new InteractionManager(interactionateConfiguration);

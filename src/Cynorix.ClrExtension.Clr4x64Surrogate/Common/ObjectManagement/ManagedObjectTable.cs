@@ -91,6 +91,8 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
 
         public IGenericInvocation LocalInvocation => this;
 
+        public IGenericInvocation RemoteInvocation => _remoteInvocation;
+
         public DateTime LastEmptyTime
         {
             get
