@@ -11,6 +11,7 @@ using Cynorix;
 using Cynorix.ClrExtension.Common;
 using Cynorix.ClrExtension.Common.Exceptions;
 using Cynorix.ClrExtension.Common.Messages;
+using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies;
 using Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters;
 using Cynorix.ClrExtension.Exceptions;
@@ -201,6 +202,12 @@ namespace Clr4x64Surrogate.Tests
                 hostDtm.Run();
 
                 Assert.Equal(OnlineState.Online, Assert.Single(states));
+
+                var source = new ChangedEventSource();
+                var reference = harness.SurrogateTable.AddLocalObject<IChangedEventSource>(source);
+                var connected = ((IGenericInvocation)harness.SurrogateTable).InvokeMethod(reference, new MethodReference(MethodType.Synchroneous, "#ConnectRemoteEvents"), null);
+                Assert.Null(connected.ExceptionInfo);
+                Assert.Single(source.ChangedHandlers);
             }
         }
 
@@ -302,6 +309,26 @@ namespace Clr4x64Surrogate.Tests
                 : base("Device gone")
             {
             }
+        }
+
+        public interface IChangedEventSourceBase
+        {
+            event Action Changed;
+        }
+
+        public interface IChangedEventSourceMiddle : IChangedEventSourceBase
+        {
+        }
+
+        public interface IChangedEventSource : IChangedEventSourceMiddle
+        {
+        }
+
+        private class ChangedEventSource : IChangedEventSource
+        {
+            public event Action Changed;
+
+            public Delegate[] ChangedHandlers => Changed.GetInvocationList();
         }
     }
 }

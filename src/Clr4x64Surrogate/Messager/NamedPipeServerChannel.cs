@@ -124,7 +124,16 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
         private void OnClientConnected(IAsyncResult asyncResult)
         {
-            _serverStream.EndWaitForConnection(asyncResult);
+            lock (_serverStreamLock)
+            {
+                if (_serverStream == null)
+                {
+                    return;
+                }
+
+                _serverStream.EndWaitForConnection(asyncResult);
+            }
+
             _clientConnected = true;
 
             if (_listeningRequested)

@@ -82,6 +82,10 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
         {
             foreach (EventInfo eventInfo in interfaceType.GetEvents())
             {
+                if (_eventHandlers.ContainsKey(eventInfo))
+                {
+                    continue;
+                }
                 var handlerType = eventInfo.EventHandlerType;
                 var handlerInvoke = handlerType.GetMethod("Invoke");
                 var handlerParameters = new List<Type>();
@@ -118,7 +122,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 {
                     ilGenerator.Emit(OpCodes.Ldloc_1);
                     ilGenerator.Emit(OpCodes.Ldc_I4, i);
-                    ilGenerator.Emit(OpCodes.Ldarg, (short)i + 1);
+                    ilGenerator.Emit(OpCodes.Ldarg, (short)(i + 1));
                     if (handlerParameters[i].IsValueType)
                     {
                         ilGenerator.Emit(OpCodes.Box, handlerParameters[i]);
