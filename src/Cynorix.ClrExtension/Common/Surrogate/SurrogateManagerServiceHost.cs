@@ -5,7 +5,6 @@ using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.ClrExtension.Common.Transporters;
-using Cynorix.ClrExtension.Common.Ui;
 
 namespace Cynorix.ClrExtension.Common.Surrogate
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.ClrExtension.Common.ObjectManagement.RemoteInterfaces;
 using Cynorix.ClrExtension.Common.Messages;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

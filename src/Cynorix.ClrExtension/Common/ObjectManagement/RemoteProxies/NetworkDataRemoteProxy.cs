@@ -1,6 +1,5 @@
 using System;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.ClrExtension.Common.ObjectManagement.RemoteInterfaces;
 using Cynorix.ClrExtension.Common.Messages;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

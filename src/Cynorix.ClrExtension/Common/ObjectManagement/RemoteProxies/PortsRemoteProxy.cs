@@ -2,7 +2,6 @@ using System;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using System.Runtime.Remoting;
-using Cynorix.ClrExtension.Common.Logging;
 using Cynorix.Dtm.Network;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

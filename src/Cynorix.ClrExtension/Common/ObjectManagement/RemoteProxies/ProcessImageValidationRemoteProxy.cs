@@ -1,9 +1,7 @@
 using System;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.ClrExtension.Common.ObjectManagement.RemoteInvocation;
 using System.Runtime.Remoting;
-using Cynorix.ClrExtension.Common.Logging;
 using Cynorix.Frame;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

@@ -1,5 +1,4 @@
 using System;
-using Cynorix.ClrExtension.Common.Logging;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.Frame.Ui;
