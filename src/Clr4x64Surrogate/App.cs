@@ -96,29 +96,29 @@ namespace Cynorix.ClrExtension.Common.HostProcess
 
         private void StartServer(object state)
         {
-            var guiState = (StartServerThreadState)state;
+            var threadState = (StartServerThreadState)state;
 
             Thread.CurrentThread.CurrentUICulture = CurrentUiCulture;
 
-            using (var surrogateManager = new SurrogateManager(guiState.MainGuiThread))
-            using (var smsh = new SurrogateManagerServiceHost(surrogateManager))
+            using (var surrogateManager = new SurrogateManager(threadState.MainGuiThread))
+            using (var serviceHost = new SurrogateManagerServiceHost(surrogateManager))
             {
                 try
                 {
                     // Set up the object management table with reference to itself
-                    using (var managedObjectTable = new ManagedObjectTable(smsh, 1000))
+                    using (var managedObjectTable = new ManagedObjectTable(serviceHost, 1000))
                     {
                         _consoleWindow.SetManagedObjectTable(managedObjectTable);
                         surrogateManager.Setup(managedObjectTable);
 
                         // Handle case that client (Host) disconnects, e.g. crashes unexpectedly. In this case, the surrogate process will be terminated immediately.
-                        smsh.ClientDisconnected += () => _internalShutdownSignal.Set();
+                        serviceHost.ClientDisconnected += () => _internalShutdownSignal.Set();
 
-                        string serverId = guiState.ServerId;
+                        string serverId = threadState.ServerId;
 
                         // Start listening for connections from client these may rely on UI Thread to be available
                         // This means that we will not be ready to get such calls before we call Application.Run.
-                        smsh.StartServer(serverId);
+                        serviceHost.StartServer(serverId);
 
                         // Let Host know that we started OK and are ready for connections
                         NotifySurrogateProcessStarted(serverId);
@@ -126,12 +126,12 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                         // Wait until host tells that we should stop
                         WaitForShutdown(serverId);
                     }
-                    smsh.StopServer();
+                    serviceHost.StopServer();
                 }
                 catch (Exception)
                 {
                     // Stop serving requests
-                    smsh.StopServer();
+                    serviceHost.StopServer();
                 }
             }
 

@@ -135,13 +135,13 @@ namespace Cynorix.ClrExtension.Common.HostProcess
             var objects = _managedObjectTable.GetAllObjects();
 
             var proxyListRoot = _managedItemsTree.Nodes["Proxies"];
-            var localobjectListRoot = _managedItemsTree.Nodes["LocalObjects"];
+            var localObjectListRoot = _managedItemsTree.Nodes["LocalObjects"];
 
             // Initialize stale flags for each node
             foreach (var node in proxyListRoot.Nodes)
                 ((ManagedObjectTreeNode)node).MarkedForDeletion = true;
 
-            foreach (var node in localobjectListRoot.Nodes)
+            foreach (var node in localObjectListRoot.Nodes)
                 ((ManagedObjectTreeNode)node).MarkedForDeletion = true;
 
             foreach (var o in objects)
@@ -150,7 +150,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                     AddToTree(o, proxyListRoot);
 
                 if (o is ManagedLocalObject)
-                    AddToTree(o, localobjectListRoot);
+                    AddToTree(o, localObjectListRoot);
             }
 
             // Build list of all stale nodes
@@ -161,7 +161,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                     staleNodes.Add(node);
             }
 
-            foreach (ManagedObjectTreeNode node in localobjectListRoot.Nodes)
+            foreach (ManagedObjectTreeNode node in localObjectListRoot.Nodes)
             {
                 if (node.MarkedForDeletion)
                     staleNodes.Add(node);

@@ -143,11 +143,11 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 return InvokeAsyncProgress(target, parameterCarriers);
 
             ManagedObject targetObject;
-            bool b;
+            bool targetFound;
             lock (_managedObjectsLock)
-                b = _managedObjects.TryGetValue(target, out targetObject);
+                targetFound = _managedObjects.TryGetValue(target, out targetObject);
 
-            if (!b)
+            if (!targetFound)
             {
                 if (method.MethodType == MethodType.Event)
                     return new InvokeResult();
@@ -1047,7 +1047,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 _remoteInvocation);
 
             var handler = new PassThroughInvocation.PassThroughResultHandler(this);
-            handler.Hanlde(passThroughResult);
+            handler.Handle(passThroughResult);
 
             return passThroughResult.Result;
         }

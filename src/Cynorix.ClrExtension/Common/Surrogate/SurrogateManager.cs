@@ -88,24 +88,24 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             }
             else
             {
-                _appDomainConfiguration = DeserialzieAppDomainConfiguration(surrogateConfiguration.AppDomainExtensionConfiguration);
+                _appDomainConfiguration = DeserializeAppDomainConfiguration(surrogateConfiguration.AppDomainExtensionConfiguration);
             }
 
-            InteractionManagerConfiguration interactionateConfiguration = null;
+            InteractionManagerConfiguration interactionManagerConfiguration = null;
             if (!string.IsNullOrEmpty(surrogateConfiguration.InteractionManagerConfiguration))
             {
                 using (var reader = XmlReader.Create(new StringReader(surrogateConfiguration.InteractionManagerConfiguration)))
                 {
-                    interactionateConfiguration = (InteractionManagerConfiguration)new DataContractSerializer(typeof(InteractionManagerConfiguration)).ReadObject(reader);
+                    interactionManagerConfiguration = (InteractionManagerConfiguration)new DataContractSerializer(typeof(InteractionManagerConfiguration)).ReadObject(reader);
                 }
             }
 
 
             // Create an Interaction Manager according to the configuration.
-            _appDomainLoader = new AppDomainExtensionManager(_appDomainConfiguration, interactionateConfiguration, _managedObjectTable);
-            if (interactionateConfiguration != null)
+            _appDomainLoader = new AppDomainExtensionManager(_appDomainConfiguration, interactionManagerConfiguration, _managedObjectTable);
+            if (interactionManagerConfiguration != null)
             {
-                _interactionManager = new InteractionManager(interactionateConfiguration);
+                _interactionManager = new InteractionManager(interactionManagerConfiguration);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
         public ObjectReference LoadDtm(DtmObjectLoadingInfo objectLoadingInfo)
         {
-            Cynorix.Dtm.DynamicClassReference classreferenz = objectLoadingInfo.DtmObjectRef;
+            Cynorix.Dtm.DynamicClassReference classReference = objectLoadingInfo.DtmObjectRef;
             Cynorix.Dtm.IDtm realDtm;
             try
             {
@@ -124,12 +124,12 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             }
             catch (Exception ex)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz), ex);
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference), ex);
             }
 
             if (realDtm == null)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz));
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference));
             }
 
             // Add to object management.
@@ -144,7 +144,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
         public ObjectReference LoadDtmInfoBuilder(DtmObjectLoadingInfo objectLoadingInfo)
         {
-            Cynorix.Dtm.DynamicClassReference classreferenz = objectLoadingInfo.DtmObjectRef;
+            Cynorix.Dtm.DynamicClassReference classReference = objectLoadingInfo.DtmObjectRef;
             Cynorix.Dtm.IDtmInfoBuilder realDtmInfoBuilder;
             try
             {
@@ -152,12 +152,12 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             }
             catch (Exception ex)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz), ex);
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference), ex);
             }
 
             if (realDtmInfoBuilder == null)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz));
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference));
             }
 
             // Add to object management.
@@ -166,7 +166,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
         public ObjectReference LoadStaticFunction(DtmObjectLoadingInfo objectLoadingInfo)
         {
-            Cynorix.Dtm.DynamicClassReference classreferenz = objectLoadingInfo.DtmObjectRef;
+            Cynorix.Dtm.DynamicClassReference classReference = objectLoadingInfo.DtmObjectRef;
             Cynorix.Dtm.Functions.IStaticFunction realStaticFunction;
             try
             {
@@ -174,12 +174,12 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             }
             catch (Exception ex)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz), ex);
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference), ex);
             }
 
             if (realStaticFunction == null)
             {
-                throw new ClrExtensionException(FormatLoadErrorMessage(classreferenz));
+                throw new ClrExtensionException(FormatLoadErrorMessage(classReference));
             }
 
             // Add to object management.
@@ -392,10 +392,10 @@ namespace Cynorix.ClrExtension.Common.Surrogate
 
         private void InternalCloseClientWindow(ObjectReference dtmUiFunctionRef)
         {
-            var modalUiFunction = _managedObjectTable.GetObject<Cynorix.Dtm.Ui.IDtmUiFunction>(dtmUiFunctionRef);
+            var uiFunction = _managedObjectTable.GetObject<Cynorix.Dtm.Ui.IDtmUiFunction>(dtmUiFunctionRef);
             if (_appDomainConfiguration.AppDomainCreationMode != AppDomainCreationMode.Default)
             {
-                _appDomainLoader.CloseDtmUiFunctionControl(modalUiFunction);
+                _appDomainLoader.CloseDtmUiFunctionControl(uiFunction);
                 return;
             }
 
@@ -409,13 +409,13 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             hostedControl.Dispose();
         }
 
-        private static AppDomainExtensionConfiguration DeserialzieAppDomainConfiguration(string configurationXml)
+        private static AppDomainExtensionConfiguration DeserializeAppDomainConfiguration(string configurationXml)
         {
-            using (StringReader reader1 = new StringReader(configurationXml))
+            using (StringReader stringReader = new StringReader(configurationXml))
             {
-                using (var reader2 = XmlReader.Create(reader1))
+                using (var xmlReader = XmlReader.Create(stringReader))
                 {
-                    return (AppDomainExtensionConfiguration)new DataContractSerializer(typeof(AppDomainExtensionConfiguration)).ReadObject(reader2);
+                    return (AppDomainExtensionConfiguration)new DataContractSerializer(typeof(AppDomainExtensionConfiguration)).ReadObject(xmlReader);
                 }
             }
         }

@@ -11,9 +11,9 @@ namespace Cynorix.ClrExtension.Common.Transporters
 
         private readonly object _syncRoot = new object();
 
-        protected TransporterClient(string id)
+        protected TransporterClient(string serverId)
         {
-            _serverId = id;
+            _serverId = serverId;
         }
 
         public void Connect()

@@ -12,26 +12,26 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.PassThroughInvocation
             _mot = mot;
         }
 
-        public void Hanlde(PassThroughResult passThroughResult)
+        public void Handle(PassThroughResult passThroughResult)
         {
-            RegistIntermediateProixes(passThroughResult.IntermediateProxies);
+            RegisterIntermediateProxies(passThroughResult.IntermediateProxies);
         }
 
-        private void RegistIntermediateProixes(IEnumerable<IntermediateProxyInfo> referenceParameters)
+        private void RegisterIntermediateProxies(IEnumerable<IntermediateProxyInfo> intermediateProxies)
         {
-            if (referenceParameters != null)
+            if (intermediateProxies != null)
             {
-                foreach (var returnValue in referenceParameters)
+                foreach (var intermediateProxy in intermediateProxies)
                 {
-                    RegistIntermediateProixy(returnValue);
+                    RegisterIntermediateProxy(intermediateProxy);
                 }
             }
         }
 
-        private void RegistIntermediateProixy(IntermediateProxyInfo returnValue)
+        private void RegisterIntermediateProxy(IntermediateProxyInfo intermediateProxy)
         {
-            if (returnValue.RemoteProxy != null)
-                _mot.AddLocalObject(returnValue.RemoteProxy, returnValue.ObjectReference);
+            if (intermediateProxy.RemoteProxy != null)
+                _mot.AddLocalObject(intermediateProxy.RemoteProxy, intermediateProxy.ObjectReference);
         }
     }
 }

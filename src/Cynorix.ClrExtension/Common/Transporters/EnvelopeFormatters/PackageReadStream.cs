@@ -58,7 +58,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
 
                 lock (_syncRoot)
                 {
-                    bool original = !_buffer.CanRead;
+                    bool wasEmpty = !_buffer.CanRead;
 
                     var write = _buffer.Write(buffer, offset, count);
 
@@ -68,7 +68,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
                     {
                         _canWrite.Reset();
                     }
-                    if (original)
+                    if (wasEmpty)
                     {
                         _canRead.Set();
                     }
@@ -107,7 +107,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
 
                 lock (_syncRoot)
                 {
-                    bool original = !_buffer.CanWrite;
+                    bool wasFull = !_buffer.CanWrite;
 
                     var read = _buffer.Read(buffer, offset, count);
 
@@ -118,7 +118,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
                     {
                         _canRead.Reset();
                     }
-                    if (original)
+                    if (wasFull)
                     {
                         _canWrite.Set();
                     }
@@ -220,24 +220,24 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
             {
                 lock (_syncRoot)
                 {
-                    var count1 = Math.Min(_positionWrite - _positionRead, count);
+                    var copyCount = Math.Min(_positionWrite - _positionRead, count);
 
                     var start = _positionRead % _size;
-                    var count2 = start + count1 - _size;
-                    if (count2 > 0)
+                    var wrappedCount = start + copyCount - _size;
+                    if (wrappedCount > 0)
                     {
-                        var first = count1 - count2;
+                        var first = copyCount - wrappedCount;
                         Buffer.BlockCopy(_buffer, start, buffer, offset, first);
-                        Buffer.BlockCopy(_buffer, 0, buffer, offset + first, count2);
+                        Buffer.BlockCopy(_buffer, 0, buffer, offset + first, wrappedCount);
                     }
                     else
                     {
-                        Buffer.BlockCopy(_buffer, start, buffer, offset, count1);
+                        Buffer.BlockCopy(_buffer, start, buffer, offset, copyCount);
                     }
 
-                    _positionRead += count1;
+                    _positionRead += copyCount;
 
-                    return count1;
+                    return copyCount;
                 }
             }
 
@@ -245,24 +245,24 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
             {
                 lock (_syncRoot)
                 {
-                    var count1 = Math.Min(_positionRead + _size - _positionWrite, count);
+                    var copyCount = Math.Min(_positionRead + _size - _positionWrite, count);
 
                     var start = _positionWrite % _size;
-                    var count2 = start + count1 - _size;
-                    if (count2 > 0)
+                    var wrappedCount = start + copyCount - _size;
+                    if (wrappedCount > 0)
                     {
-                        var first = count1 - count2;
+                        var first = copyCount - wrappedCount;
                         Buffer.BlockCopy(buffer, offset, _buffer, start, first);
-                        Buffer.BlockCopy(buffer, offset + first, _buffer, 0, count2);
+                        Buffer.BlockCopy(buffer, offset + first, _buffer, 0, wrappedCount);
                     }
                     else
                     {
-                        Buffer.BlockCopy(buffer, offset, _buffer, start, count1);
+                        Buffer.BlockCopy(buffer, offset, _buffer, start, copyCount);
                     }
 
-                    _positionWrite += count1;
+                    _positionWrite += copyCount;
 
-                    return count1;
+                    return copyCount;
                 }
             }
         }

@@ -58,8 +58,8 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
             if (formatter != null)
             {
-                var envreLope = TransporterEnvelope.Package(message);
-                formatter.SendEnvelope(envreLope);
+                var envelope = TransporterEnvelope.Package(message);
+                formatter.SendEnvelope(envelope);
             }
         }
 
@@ -100,10 +100,10 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
             _pipeStream.Write(buffer, offset, count);
         }
 
-        private void OnTransporterMessageReceived(TransporterEnvelope transporterInfo)
+        private void OnTransporterMessageReceived(TransporterEnvelope envelope)
         {
             // Unpackage envelope
-            var message = transporterInfo.Unpackage();
+            var message = envelope.Unpackage();
 
             var request = message as TransporterRequest;
             if (request != null)
