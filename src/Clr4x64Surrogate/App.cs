@@ -106,7 +106,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                 try
                 {
                     // Set up the object management table with reference to itself
-                    using (var managedObjectTable = new ManagedObjectTable(serviceHost, 1000))
+                    using (var managedObjectTable = new ManagedObjectTable(serviceHost))
                     {
                         _consoleWindow.SetManagedObjectTable(managedObjectTable);
                         surrogateManager.Setup(managedObjectTable);

@@ -56,8 +56,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             var loadDtmRequest = request as LoadDtmRequest;
             if (loadDtmRequest != null)
             {
-                CultureInfo ci = new CultureInfo(loadDtmRequest.UiCulture);
-                Thread.CurrentThread.CurrentUICulture = ci;
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(loadDtmRequest.UiCulture);
 
                 var dtmReference = LocalService.LoadDtm(loadDtmRequest.LoadingInfo);
                 return new LoadDtmResponse
@@ -92,8 +91,7 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             var loadDtmUiRequest = request as LoadDtmUiRequest;
             if (loadDtmUiRequest != null)
             {
-                CultureInfo ci = new CultureInfo(loadDtmUiRequest.UiCulture);
-                Thread.CurrentThread.CurrentUICulture = ci;
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(loadDtmUiRequest.UiCulture);
 
                 var dtmUiReference = LocalService.LoadDtmUi(loadDtmUiRequest.LoadingInfo);
                 return new LoadDtmUiResponse
@@ -106,9 +104,8 @@ namespace Cynorix.ClrExtension.Common.Surrogate
             var initializeRequest = request as InitializeRequest;
             if (initializeRequest != null)
             {
-                var response = new InitializeResponse();
                 LocalService.Initialize(initializeRequest.SurrogateConfiguration);
-                return response;
+                return new InitializeResponse();
 	        }
 
             var invokeMethodRequest = request as InvokeMethodRequest;

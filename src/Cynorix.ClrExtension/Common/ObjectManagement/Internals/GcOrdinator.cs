@@ -105,7 +105,6 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.Internals
                 {
                     if (_objectsToCollect[i].IsAlive)
                     {
-                        var tmp = _objectsToCollect[i].Target;
                         i++;
                     }
                     else
