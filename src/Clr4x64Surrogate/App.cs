@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Forms;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.Surrogate;
+using Cynorix.ClrExtension.Common.Transporters;
 using OEMFDTContainer.Runtime.Utilities;
 using OEMFDTContainer.Runtime.Utilities.Native;
 
@@ -141,7 +142,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
 
         private static void NotifySurrogateProcessStarted(string serverId)
         {
-            using (var startedSemaphore = Semaphore.OpenExisting("SurrogateProcessStarted_" + serverId))
+            using (var startedSemaphore = Semaphore.OpenExisting(IpcConstants.SurrogateProcessStartedPrefix + serverId))
             {
                 startedSemaphore.Release();
             }
@@ -149,7 +150,7 @@ namespace Cynorix.ClrExtension.Common.HostProcess
 
         private void WaitForShutdown(string serverId)
         {
-            using (var shutdownSemaphore = Semaphore.OpenExisting("ShutdownSurrogateProcess_" + serverId))
+            using (var shutdownSemaphore = Semaphore.OpenExisting(IpcConstants.ShutdownSurrogateProcessPrefix + serverId))
             {
                 try
                 {
