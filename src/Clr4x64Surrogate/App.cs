@@ -129,8 +129,10 @@ namespace Cynorix.ClrExtension.Common.HostProcess
                     }
                     serviceHost.StopServer();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ConsoleWindow.WriteLine(HostProcess.Resources.ExceptionTypeTemplate, ex.GetType().FullName, ex.Message);
+
                     // Stop serving requests
                     serviceHost.StopServer();
                 }

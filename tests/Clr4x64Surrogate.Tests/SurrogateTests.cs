@@ -13,6 +13,8 @@ using Cynorix.ClrExtension.Common.Exceptions;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies;
+using Cynorix.ClrExtension.Common.Surrogate;
+using Cynorix.ClrExtension.Common.Transporters;
 using Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters;
 using Cynorix.ClrExtension.Exceptions;
 using Cynorix.Dtm;
@@ -299,6 +301,32 @@ namespace Clr4x64Surrogate.Tests
             }
         }
 
+        [Fact]
+        public void CallToTheHostReturnsItsResponseAndStoppingTheServiceHostEndsACallStillWaiting()
+        {
+            var channel = new HostChannel();
+            var serviceHost = new ListeningServiceHost(channel);
+            var invocation = (IGenericInvocation)serviceHost;
+            invocation.InvokeDispose(new ObjectReference(typeof(IDtm)));
+
+            channel.Answers = false;
+            channel.Sent.Reset();
+            Exception thrown = null;
+            var caller = new Thread(() => thrown = Record.Exception(() => invocation.InvokeDispose(new ObjectReference(typeof(IDtm))))) { IsBackground = true };
+            caller.Start();
+            Assert.True(channel.Sent.WaitOne(Bound));
+            serviceHost.StopServer();
+            Assert.True(caller.Join(Bound));
+            Assert.IsType<InvalidOperationException>(thrown);
+        }
+
+        [Fact]
+        public void PoolRejectsAMaximumBelowTheMinimumNamingMaxSize()
+        {
+            var exception = Assert.Throws<ArgumentException>(() => new Pool<ManualResetEvent>(() => new ManualResetEvent(false), 2, 1, 0));
+            Assert.Equal("maxSize", exception.ParamName);
+        }
+
         private class UnknownRequest : TransporterRequest
         {
         }
@@ -307,6 +335,38 @@ namespace Clr4x64Surrogate.Tests
         {
             public UnserializableException()
                 : base("Device gone")
+            {
+            }
+        }
+
+        private sealed class ListeningServiceHost : SurrogateManagerServiceHost
+        {
+            public ListeningServiceHost(ITransportChannel channel)
+                : base(null)
+            {
+                StartListening(channel);
+            }
+        }
+
+        /// <summary>Stands for the pipe to the host: answers each request at once while <see cref="Answers"/> is set.</summary>
+        private sealed class HostChannel : ITransportChannel
+        {
+            private Action<TransporterResponse> _responseCallback;
+
+            public bool Answers { get; set; } = true;
+
+            public ManualResetEvent Sent { get; } = new ManualResetEvent(false);
+
+            public void SendMessage(TransporterMessage message)
+            {
+                Sent.Set();
+                if (Answers)
+                    _responseCallback(new DisposeResponse { MessageId = message.MessageId });
+            }
+
+            public void StartListening(Action<TransporterRequest> requestCallback, Action<TransporterResponse> responseCallback) => _responseCallback = responseCallback;
+
+            public void Dispose()
             {
             }
         }

@@ -42,12 +42,12 @@ namespace Cynorix.ClrExtension.Common.Transporters
 
             if (maxSize < 0)
             {
-                throw new ArgumentOutOfRangeException(nameof(minSize), "Max size of the Pool should be greater or equal to zero.");
+                throw new ArgumentOutOfRangeException(nameof(maxSize), "Max size of the Pool should be greater or equal to zero.");
             }
 
             if (maxSize < minSize)
             {
-                throw new ArgumentException(nameof(maxSize), "Max size MUST greater than min size.");
+                throw new ArgumentException("Max size MUST greater than min size.", nameof(maxSize));
             }
 
             if (idleTimeOut < 0)
@@ -176,7 +176,15 @@ namespace Cynorix.ClrExtension.Common.Transporters
         {
             while (true)
             {
-                _itemChangedEvent?.WaitOne(_idleTimeOut, false);
+                try
+                {
+                    _itemChangedEvent?.WaitOne(_idleTimeOut, false);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Dispose closed the event while this thread was about to wait on it; the check below ends the loop.
+                }
+
                 lock (_syncRoot)
                 {
                     if (_isDisposed)

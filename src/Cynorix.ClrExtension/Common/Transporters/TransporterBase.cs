@@ -42,6 +42,10 @@ namespace Cynorix.ClrExtension.Common.Transporters
             lock (_syncRoot)
             {
                 _state = TransporterState.Disposing;
+                foreach (var messageEvent in _messageEvents.Values)
+                {
+                    messageEvent.Set();
+                }
             }
 
             Dispose(true);
@@ -109,18 +113,27 @@ namespace Cynorix.ClrExtension.Common.Transporters
                 _messageEvents.Add(request.MessageId, responseEvent);
             }
 
-            SendMessage(request, true);
-
-            responseEvent.WaitOne();
-
             TransporterResponse response;
-            lock (_syncRoot)
+            try
             {
-                ValidateInitializedState("ExecuteSynchroneousRequest " + request.GetType().Name, true);
-                response = _responses[request.MessageId];
-                _responses.Remove(request.MessageId);
-                _messageEvents.Remove(request.MessageId);
-                _eventPool.ReleaseInstance(responseEvent);
+                SendMessage(request, true);
+
+                responseEvent.WaitOne();
+
+                lock (_syncRoot)
+                {
+                    ValidateInitializedState("ExecuteSynchroneousRequest " + request.GetType().Name, true);
+                    response = _responses[request.MessageId];
+                }
+            }
+            finally
+            {
+                lock (_syncRoot)
+                {
+                    _responses.Remove(request.MessageId);
+                    _messageEvents.Remove(request.MessageId);
+                    _eventPool?.ReleaseInstance(responseEvent);
+                }
             }
 
             var internalError = response as InternalErrorResponse;
@@ -140,9 +153,9 @@ namespace Cynorix.ClrExtension.Common.Transporters
                 {
                     return;
                 }
-            }
 
-            _threadGroup.QueueUserWorkItem(OnRequestReceivedWorkItem, request);
+                _threadGroup.QueueUserWorkItem(OnRequestReceivedWorkItem, request);
+            }
         }
 
         private void OnRequestReceivedWorkItem(object state)

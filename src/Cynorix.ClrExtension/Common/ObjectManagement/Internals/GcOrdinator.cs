@@ -95,6 +95,13 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.Internals
                 }
             }
             Interlocked.Exchange(ref _isGcThreadRunning, 0);
+
+            // An object registered after the last check found the flag still set and queued no thread.
+            lock (_objectsLock)
+            {
+                if (_objectsToCollect.Count != 0)
+                    TriggerForceGc();
+            }
         }
 
         private void ClearCollectedReferences()

@@ -128,9 +128,13 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
                 return;
             }
 
+            EnvelopeFormatter formatter;
+            byte[] readBuffer;
             lock (_formatterLock)
             {
-                if (_formatter == null)
+                formatter = _formatter;
+                readBuffer = _readBuffer;
+                if (formatter == null)
                 {
                     return;
                 }
@@ -148,7 +152,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
             if (isComplete)
             {
-                _formatter.OnReceivedMessage(_readBuffer, bytesRead);
+                formatter.OnReceivedMessage(readBuffer, bytesRead);
             }
             else
             {

@@ -32,13 +32,16 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
         {
             _requestCallback = requestCallback;
             _responseCallback = responseCallback;
-            if (_clientConnected)
+            lock (_serverStreamLock)
             {
-                StartListening(_serverStream);
-            }
-            else
-            {
-                _listeningRequested = true;
+                if (_clientConnected)
+                {
+                    StartListening(_serverStream);
+                }
+                else
+                {
+                    _listeningRequested = true;
+                }
             }
         }
 
@@ -132,14 +135,14 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
                 }
 
                 _serverStream.EndWaitForConnection(asyncResult);
-            }
 
-            _clientConnected = true;
+                _clientConnected = true;
 
-            if (_listeningRequested)
-            {
-                StartListening(_serverStream);
-                _listeningRequested = false;
+                if (_listeningRequested)
+                {
+                    StartListening(_serverStream);
+                    _listeningRequested = false;
+                }
             }
         }
     }
